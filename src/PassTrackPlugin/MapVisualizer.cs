@@ -3,13 +3,11 @@ using System.Windows.Controls;
 using ESRI.ArcGIS.Client;
 using ESRI.ArcGIS.Client.Geometry;
 using ESRI.ArcGIS.Client.Symbols;
-using ESRI.ArcGIS.Client.FeatureService;
 using GisCore.PluginInterfaces;
 using NLog;
 using PassTrackPlugin.Graphics;
 using PassTrackPlugin.Model;
 using ESRI.ArcGIS.Client.Toolkit;
-using GisCore.Converters;
 using System.Windows.Data;
 using System;
 

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using GisCore;
 using GisCore.Collections;
-using GisCore.Models;
 
 namespace PassTrackPlugin.Model
 {

@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using ESRI.ArcGIS.Client.Geometry;
 using GisCore;
-using PassTrackModel;
+using static PassTrackPlugin.Model.PassTrackModel;
 
 namespace PassTrackPlugin.Model
 {

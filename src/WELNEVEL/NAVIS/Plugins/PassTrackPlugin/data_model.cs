@@ -1,9 +1,4 @@
-using WELNEVEL.NAVIS.PluginApi;
-using WELNEVEL.NAVIS.Commons;
-using WELNEVEL.NAVIS.Commons.Data;
-using WELNEVEL.NAVIS.NavisDb;
 using NLog;
-using WELNEVEL.SystemEx;
 
 namespace WELNEVEL.NAVIS.Plugins.PassTrackPlugin
 {
