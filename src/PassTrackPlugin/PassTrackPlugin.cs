@@ -330,8 +330,8 @@ namespace PassTrackPlugin
             // The track that is currently on the map cannot be deleted.
             if (selPassTrack.Name == _passTrackModel.Name)
             {
-                SendNotify("I", string.Format("Trasa s názvem {0} momentálně nelze odstranit protože je aktivní.", NewTrackName));
-                MessageBoxHelper.ShowInfoMB(string.Format("Trasa s názvem {0} momentálně nelze odstranit protože je aktivní.", NewTrackName), "Chyba");
+                SendNotify("I", string.Format("Trasa s názvem {0} momentálně nelze odstranit protože je aktivní.", selPassTrack.Name));
+                MessageBoxHelper.ShowInfoMB(string.Format("Trasa s názvem {0} momentálně nelze odstranit protože je aktivní.", selPassTrack.Name), "Chyba");
             }
             else
             {
@@ -494,6 +494,8 @@ namespace PassTrackPlugin
             // With clearVisible set, the drawn set is rebuilt from scratch. Without it, points are
             // only added or removed, so points already shown are not redrawn.
             if (clearVisible) _passTrackModel.HandledPoints.Clear();
+            // The drawn track's name is what DeletePassTrack guards.
+            _passTrackModel.Name = IsActualDisplayed ? ActualPassTrack.Name : ActualPassTrackFromFile.Name;
             if (IsActualDisplayed)
             {
                 //Filtrovani bodu podle extentu mapy
