@@ -666,15 +666,15 @@ namespace PassTrackPlugin
 
         private void AddTrackPoint()
         {
-            //vyhledani prvniho prvku v listu
+            //vyhledani posledniho bodu trasy v listu
             Logger.Debug("Started Add Track Point");
             if (ActualTrackPoint != null)
             {
 
 
-                // Distance and time are measured against the first point in the list, not the
-                // latest one.
-                var firstTrackPoint = ActualPassTrack.HandledPoints.FirstOrDefault();
+                // Distance and time are measured against the last kept track point; entry points in
+                // the same list are passed over.
+                var firstTrackPoint = ActualPassTrack.HandledPoints.LastOrDefault(p => p.PointType == PassTrackModel.PointType.TrackPoint);
                 if (firstTrackPoint != null)
                 {
                     // LastDistance is a running total carried from that point, plus the distance

@@ -83,8 +83,9 @@ namespace PassTrackPlugin.Model
         public double LastDistance
         {
             get { return _lastDistance; }
-            // Holds the distance from the previous track point. The first point of a track has no
-            // predecessor, so this stays at its default of 0 unless set.
+            // Holds the track's distance up to this point: the previous track point's LastDistance
+            // plus the distance from it. The first point of a track has no predecessor, so this
+            // stays at its default of 0 unless set.
             set { _lastDistance = value; PropertyChanged.Raise(() => LastDistance); }
         }
 
