@@ -506,9 +506,9 @@ namespace PassTrackPlugin
                 // kept. With none visible the step is 1.
                 var m = countItem > 0 ? (int)Math.Ceiling((countItem / (double)100)) : 1;
 
-                // This loop advances by m, so only every m-th index is considered. Points already
-                // drawn at other indexes are not revisited here.
-                for (int i = 0; i < ActualPassTrack.HandledPoints.Count; i = i + m)
+                // This loop visits every index and uses the i % m test to pick which points stay
+                // drawn, so points drawn before a change of m or of the extent are removed.
+                for (int i = 0; i < ActualPassTrack.HandledPoints.Count; i++)
                 {
                     var trackPoint = ActualPassTrack.HandledPoints[i];
                     //map point is not selected
