@@ -941,11 +941,15 @@ namespace PassTrackPlugin
         }
 
         /// <summary>
-        /// This returns an empty list while a track loaded from file is displayed.
+        /// Entry points of the displayed track: the current one, or the one loaded from file.
         /// </summary>
         public List<TrackPoint> EntriesPassTrackModel
         {
-            get { return (ActualPassTrack != null && IsActualDisplayed) ? ActualPassTrack.HandledPoints.Where(t => t.PointType == PassTrackModel.PointType.EntryPoint).ToList() : new List<TrackPoint>(); }
+            get
+            {
+                var passTrack = IsActualDisplayed ? ActualPassTrack : ActualPassTrackFromFile;
+                return passTrack != null ? passTrack.HandledPoints.Where(t => t.PointType == PassTrackModel.PointType.EntryPoint).ToList() : new List<TrackPoint>();
+            }
         }
 
         #region infoWindow - grid with data
