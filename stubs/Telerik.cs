@@ -10,9 +10,16 @@ using Telerik.Windows.Controls.RibbonView;
 
 namespace Telerik.Windows.Controls
 {
+    /// <summary>
+    /// While busy, its content takes no input.
+    /// </summary>
     public class RadBusyIndicator : ContentControl
     {
-        public bool IsBusy { get; set; }
+        public bool IsBusy
+        {
+            get { return !IsEnabled; }
+            set { IsEnabled = !value; }
+        }
     }
 
     public class RadExpander : Expander
