@@ -26,7 +26,7 @@ namespace GisCore
     public abstract class SinglePlugin : IPluginInfo, IPartImportsSatisfiedNotification, IDisposable
     {
         [Import]
-        protected EventManager _eventManager;
+        protected PluginEventManager _eventManager;
 
         public abstract string Title { get; }
 
@@ -48,7 +48,7 @@ namespace GisCore
     /// Delivers a raised event to NotifyEvent of each plug-in registered for its name.
     /// </summary>
     [Export]
-    public class EventManager
+    public class PluginEventManager
     {
         private readonly Dictionary<string, List<SinglePlugin>> _registrations = new Dictionary<string, List<SinglePlugin>>();
 
