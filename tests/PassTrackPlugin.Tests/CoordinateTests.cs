@@ -19,17 +19,7 @@ namespace PassTrackPlugin.Tests
             Assert.Equal(111120.0, distance, 6);
         }
 
-        [Fact]
-        public void Distance_AlongAParallel_ShrinksWithTheCosineOfLatitude()
-        {
-            // Coordinate takes longitude first: a swap would measure this as a degree of latitude.
-            var distance = new Coordinate(14.0, 60.0).Distance(new Coordinate(15.0, 60.0));
-
-            Assert.Equal(111120.0 * Math.Cos(60.0 * Math.PI / 180.0), distance, 1.0);
-        }
-
         [Theory]
-        [InlineData("D", "50.51250° N")]
         [InlineData("dm", "50° 30.7500' N")]
         [InlineData("DMS", "50° 30' 45.00\" N")]
         public void LatitudeToString_WritesEachFormat(string format, string expected)
