@@ -335,9 +335,9 @@ namespace PassTrackPlugin
             }
             else
             {
-                // Only the track file is deleted here. The matching ".TE" entry point file stays
-                // on disk.
+                // The track file and its ".TE" entry point file go together, as RenameTrack keeps them.
                 File.Delete(_properties.PathToTrack + selPassTrack.Name);
+                File.Delete(_properties.PathToTrack + selPassTrack.Name + ".TE");
                 _allTracks.Remove(selPassTrack);
                 Logger.Debug("Ended");
             }
