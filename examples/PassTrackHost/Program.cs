@@ -1,5 +1,6 @@
 // The shortest host for the PassTrack plug-in (Windows only): composes it with MEF, starts it, shows the
-// record toggle and the track manager, and raises the positions of a GPS file as "gps:position" events.
+// record toggle in its ribbon group and the track manager, and raises the positions of a GPS file as
+// "gps:position" events.
 // Usage: PassTrackHost <track folder> <GPS file>; a line of the GPS file is
 // "longitude latitude speed-in-knots course ISO-8601-time", space separated.
 using System;
@@ -44,10 +45,12 @@ namespace PassTrackHost
             var plugin = container.GetExportedValue<PassTrackPlugin.PassTrackPlugin>();
             plugin.Initialized();
 
-            var recordButton = container.GetExportedValue<IControlManager>().GetMenuControl(typeof(RecordPassTrackRibbonToggleButton)).Control;
+            // The record toggle stands in the ribbon group it registers under, as in the host's ribbon.
+            var ribbonGroup = (ItemsControl)container.GetExportedValue<IControlManager>().GetMenuControl(typeof(PassTrackRibbonGroup)).Control;
+            ribbonGroup.Items.Add(container.GetExportedValue<IControlManager>().GetMenuControl(typeof(RecordPassTrackRibbonToggleButton)).Control);
             var panel = new DockPanel();
-            DockPanel.SetDock(recordButton, Dock.Top);
-            panel.Children.Add(recordButton);
+            DockPanel.SetDock(ribbonGroup, Dock.Top);
+            panel.Children.Add(ribbonGroup);
             panel.Children.Add(trackManagerWindow);
             new Window { Title = plugin.Title, Content = panel }.Show();
 
