@@ -327,8 +327,9 @@ namespace PassTrackPlugin
         {
             Logger.Debug("started");
             var selPassTrack = _trackManagerWindow.TracksDataGrid.SelectedItem as PassTrackModel;
-            // The track that is currently on the map cannot be deleted.
-            if (selPassTrack.Name == _passTrackModel.Name)
+            // The track that is currently on the map, and the active log that fixes are written
+            // to, cannot be deleted.
+            if (selPassTrack.Name == _passTrackModel.Name || selPassTrack.Name == _properties.CurrentTrackLog)
             {
                 SendNotify("I", string.Format("Trasa s názvem {0} momentálně nelze odstranit protože je aktivní.", selPassTrack.Name));
                 MessageBoxHelper.ShowInfoMB(string.Format("Trasa s názvem {0} momentálně nelze odstranit protože je aktivní.", selPassTrack.Name), "Chyba");
