@@ -715,6 +715,13 @@ namespace PassTrackPlugin
                 JsonSerializeObject(ActualTrackPoint, _properties.PathToTrack + ActualPassTrack.Name);
 
                 var update = _allTracks.FirstOrDefault(t => t.Name == ActualPassTrack.Name);
+                // A log that had no file when the list was read joins the list with its first
+                // point, as CreateNewPassTrack lists a new one.
+                if (update == null)
+                {
+                    update = ActualPassTrack;
+                    _allTracks.Add(update);
+                }
                 // StartDateTime is set only once, by the first point stored for that track. Every
                 // later point moves only the end time, duration and distance.
                 if (update.StartDateTime == null)
