@@ -358,8 +358,9 @@ namespace PassTrackPlugin
             IsRecording = !IsRecording;
             if (IsRecording)
             {
-                // When recording starts, points already saved for the current log are reloaded, so
-                // new fixes continue that file instead of replacing it.
+                // When recording starts, points already saved for the current log, and its entry
+                // points from the ".TE" file, are reloaded, so new fixes continue that file instead
+                // of replacing it, and a rewrite of the ".TE" keeps the saved entry points.
                 if (File.Exists(_properties.PathToTrack + _properties.CurrentTrackLog))
                 {
                     ActualPassTrack.HandledPoints.Clear();
@@ -369,7 +370,12 @@ namespace PassTrackPlugin
                     {
                         ActualPassTrack.HandledPoints.Add(passTrack);
                     }
+                    foreach (var entryPoint in JsonDeserializeObject(_properties.PathToTrack + _properties.CurrentTrackLog + ".TE").HandledPoints)
+                    {
+                        ActualPassTrack.HandledPoints.Add(entryPoint);
+                    }
                     IsActualDisplayed = true;
+                    PropertyChanged.Raise(() => EntriesPassTrackModel);
                     ShowActualPoint(true);
                 }
                 SendNotify("I", "Záznam trasy spuštěn.");
