@@ -169,7 +169,9 @@ namespace PassTrackPlugin
 
                         if (IsRecording)
                         {
-                            AddTrackPoint();
+                            // The point lists are drawn and changed on the UI thread, so the fix is
+                            // added there too.
+                            _dispatcher.Invoke(AddTrackPoint);
                         }
                     }
 
