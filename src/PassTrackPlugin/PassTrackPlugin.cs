@@ -198,7 +198,8 @@ namespace PassTrackPlugin
             _mapWindow.VisibilityLayer(_mapVisualizer.TrackPointGraphicsLayer.ID, false);
             var selPassTrack = _trackManagerWindow.TracksDataGrid.SelectedItem as PassTrackModel;
 
-
+            // Each display gets its own worker, so the handlers of earlier selections do not run again.
+            _displayTrackWorker = new BackgroundWorker { WorkerSupportsCancellation = true };
             _displayTrackWorker.DoWork += (o, ea) =>
                 {
                     // Only one track in the list is marked as selected at a time.
