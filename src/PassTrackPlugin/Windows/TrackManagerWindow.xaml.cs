@@ -91,7 +91,8 @@ namespace PassTrackPlugin.Windows
         public void TracksDataGrid_OnCellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
         {
             var box = e.EditingElement as TextBox;
-            if (box != null)
+            // An edit cancelled with Escape renames nothing.
+            if (box != null && e.EditAction == DataGridEditAction.Commit)
             {
                 // OldName comes from the last BeginningEdit in this grid; if the selection was not
                 // a PassTrackModel, it still holds an earlier value.
@@ -129,9 +130,9 @@ namespace PassTrackPlugin.Windows
 
             var point = EntryPointDataGrid.SelectedItem as TrackPoint;
 
-            // The change is passed on only when the editor is a TextBox and a TrackPoint is
-            // selected; other cells and empty selections are ignored.
-            if (box != null && point != null)
+            // The change is passed on only when the edit is committed, the editor is a TextBox and
+            // a TrackPoint is selected; cancelled edits, other cells and empty selections are ignored.
+            if (box != null && point != null && e.EditAction == DataGridEditAction.Commit)
             {
                 _passTrackPlugin.ChangeDestription(box.Text, OldDestription, point);
             }
