@@ -777,6 +777,9 @@ namespace PassTrackPlugin
 
             var passTrackModel = _allTracks.FirstOrDefault(t => t.Name == oldName);
             if (passTrackModel != null) passTrackModel.Name = newName;
+            // A track shown from file follows the rename, so its entry points are rewritten under
+            // the new name.
+            if (ActualPassTrackFromFile.Name == oldName) ActualPassTrackFromFile.Name = newName;
 
             // The track file and its optional ".TE" file are moved together so the pair stays
             // matched by name.
