@@ -39,7 +39,7 @@ namespace WELNEVEL.NAVIS.Plugins.PassTrackPlugin
             {
                 if (object.ReferenceEquals(resourceMan, null))
                 {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("WELNEVEL.NAVIS.Plugins.RoutingPlugin.Resources", typeof(Resources).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("WELNEVEL.NAVIS.Plugins.PassTrackPlugin.Resources", typeof(Resources).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;
