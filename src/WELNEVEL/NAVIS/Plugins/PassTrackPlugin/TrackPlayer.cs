@@ -192,11 +192,12 @@ namespace WELNEVEL.NAVIS.Plugins.PassTrackPlugin
         private void Play_Handler(object param)
         {
             IsPlayed = true;
-            isPaused = false;
+            IsPaused = false;
             timer.Start();
             // The button flags are computed, so every state change must raise them by hand.
             PropertyChanged.Raise(() => PauseButtonEnabled);
             PropertyChanged.Raise(() => PlayedButtonEnabled);
+            PropertyChanged.Raise(() => StopButtonEnabled);
         }
         private void Stop_Handler(object param)
         {
@@ -204,7 +205,7 @@ namespace WELNEVEL.NAVIS.Plugins.PassTrackPlugin
             IsPaused = false;
             timer.Stop();
             // Rewinds so the next Play starts from the first point.
-            trackPosition = 0;
+            TrackPosition = 0;
             PropertyChanged.Raise(() => PauseButtonEnabled);
             PropertyChanged.Raise(() => PlayedButtonEnabled);
             PropertyChanged.Raise(() => StopButtonEnabled);
