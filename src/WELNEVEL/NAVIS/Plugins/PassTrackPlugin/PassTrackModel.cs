@@ -145,7 +145,7 @@ namespace WELNEVEL.NAVIS.Plugins.PassTrackPlugin
                 if (this._IsDateFilterActive != value)
                 {
                     this._IsDateFilterActive = value;
-                    (PropertyChanged).Raise(() => DateFromFilter);
+                    (PropertyChanged).Raise(() => IsDateFilterActive);
                 }
             }
         }
