@@ -781,9 +781,12 @@ namespace PassTrackPlugin
             // the new name.
             if (ActualPassTrackFromFile.Name == oldName) ActualPassTrackFromFile.Name = newName;
 
-            // The track file and its optional ".TE" file are moved together so the pair stays
-            // matched by name.
-            File.Move(_properties.PathToTrack + oldName, _properties.PathToTrack + newName);
+            // The track file and its ".TE" file are moved together so the pair stays matched by
+            // name. A track created but not yet recorded has no track file.
+            if (File.Exists(_properties.PathToTrack + oldName))
+            {
+                File.Move(_properties.PathToTrack + oldName, _properties.PathToTrack + newName);
+            }
             if (File.Exists(_properties.PathToTrack + oldName + ".TE"))
             {
                 File.Move(_properties.PathToTrack + oldName + ".TE", _properties.PathToTrack + newName + ".TE");
