@@ -801,9 +801,9 @@ namespace PassTrackPlugin
             Logger.Debug("started - change description entry point (delete exist file with old description, create new files with new description)");
             if (IsActualDisplayed)
             {
-                // An entry point is found by its old description together with its time. If no
-                // match is found, nothing changes.
-                var point = ActualPassTrack.HandledPoints.FirstOrDefault(p => (p.Description == oldDestription) && p.PosDate == selectedEntryPoint.PosDate);
+                // An entry point is found by its old description together with its time, never a
+                // track point of the same time. If no match is found, nothing changes.
+                var point = ActualPassTrack.HandledPoints.FirstOrDefault(p => p.PointType == PassTrackModel.PointType.EntryPoint && (p.Description == oldDestription) && p.PosDate == selectedEntryPoint.PosDate);
                 if (point == null) return;
                 point.Description = newDestription;
 
@@ -818,7 +818,7 @@ namespace PassTrackPlugin
             }
             else
             {
-                var point = ActualPassTrackFromFile.HandledPoints.FirstOrDefault(p => (p.Description == oldDestription) && p.PosDate == selectedEntryPoint.PosDate);
+                var point = ActualPassTrackFromFile.HandledPoints.FirstOrDefault(p => p.PointType == PassTrackModel.PointType.EntryPoint && (p.Description == oldDestription) && p.PosDate == selectedEntryPoint.PosDate);
                 if (point == null) return;
                 point.Description = newDestription;
 
