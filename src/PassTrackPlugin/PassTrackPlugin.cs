@@ -684,25 +684,25 @@ namespace PassTrackPlugin
 
                 // Distance and time are measured against the last kept track point; entry points in
                 // the same list are passed over.
-                var firstTrackPoint = ActualPassTrack.HandledPoints.LastOrDefault(p => p.PointType == PassTrackModel.PointType.TrackPoint);
-                if (firstTrackPoint != null)
+                var lastTrackPoint = ActualPassTrack.HandledPoints.LastOrDefault(p => p.PointType == PassTrackModel.PointType.TrackPoint);
+                if (lastTrackPoint != null)
                 {
                     // LastDistance is a running total carried from that point, plus the distance
                     // from it to the new fix.
-                    ActualTrackPoint.LastDistance = firstTrackPoint.LastDistance;
+                    ActualTrackPoint.LastDistance = lastTrackPoint.LastDistance;
 
                     //vypocet vzdalenosti od posledniho bodu (metry)
-                    var lastDistance = GetLastDistance(firstTrackPoint.PositionX, firstTrackPoint.PositionY, ActualTrackPoint.PositionX, ActualTrackPoint.PositionY);
+                    var lastDistance = GetLastDistance(lastTrackPoint.PositionX, lastTrackPoint.PositionY, ActualTrackPoint.PositionX, ActualTrackPoint.PositionY);
                     ActualTrackPoint.LastDistance += lastDistance;
 
                     // Fixes closer than DistanceLog are not stored and never reach the file.
                     if (lastDistance < _properties.DistanceLog) return;
                     //vypocet mezi casu od posledniho bodu (sekuny)
-                    TimeSpan? lastSecond = ActualTrackPoint.PosDate - firstTrackPoint.PosDate;
+                    TimeSpan? lastSecond = ActualTrackPoint.PosDate - lastTrackPoint.PosDate;
 
                     // A change of day of year, or more than 50000 points, starts a new track with
                     // an incremented name. The fix that caused this is not stored in either track.
-                    if (ActualTrackPoint.PosDate.Value.DayOfYear != firstTrackPoint.PosDate.Value.DayOfYear || ActualPassTrack.HandledPoints.Count > 50000)
+                    if (ActualTrackPoint.PosDate.Value.DayOfYear != lastTrackPoint.PosDate.Value.DayOfYear || ActualPassTrack.HandledPoints.Count > 50000)
                     {
                         CreateNewPassTrack(_properties.CurrentTrackLog);
                         return;
