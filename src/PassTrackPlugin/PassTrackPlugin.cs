@@ -224,16 +224,14 @@ namespace PassTrackPlugin
                         var src = JsonDeserializeObject(_properties.PathToTrack + selPassTrack.Name);
                         for (int i = 0; i < src.HandledPoints.Count; i++)
                         {
-                            var trackPoint = src.HandledPoints[i];
-                            ActualPassTrackFromFile.HandledPoints.Add(trackPoint);
+                            ActualPassTrackFromFile.HandledPoints.Add(src.HandledPoints[i]);
                         }
 
                         // A missing ".TE" file simply adds no entry points.
                         var sourceEntry = JsonDeserializeObject(_properties.PathToTrack + selPassTrack.Name + ".TE");
                         for (int i = 0; i < sourceEntry.HandledPoints.Count; i++)
                         {
-                            var entryPoint = sourceEntry.HandledPoints[i];
-                            ActualPassTrackFromFile.HandledPoints.Add(entryPoint);
+                            ActualPassTrackFromFile.HandledPoints.Add(sourceEntry.HandledPoints[i]);
                         }
                         ShowActualPoint(true);
                     }
@@ -369,9 +367,9 @@ namespace PassTrackPlugin
                     ActualPassTrack.HandledPoints.Clear();
                     var src = JsonDeserializeObject(_properties.PathToTrack + _properties.CurrentTrackLog);
                     ActualPassTrack.Name = _properties.CurrentTrackLog;
-                    foreach (var passTrack in src.HandledPoints)
+                    foreach (var trackPoint in src.HandledPoints)
                     {
-                        ActualPassTrack.HandledPoints.Add(passTrack);
+                        ActualPassTrack.HandledPoints.Add(trackPoint);
                     }
                     foreach (var entryPoint in JsonDeserializeObject(_properties.PathToTrack + _properties.CurrentTrackLog + ".TE").HandledPoints)
                     {
@@ -462,10 +460,9 @@ namespace PassTrackPlugin
                 // The file is append-only, so it is deleted and every remaining entry point is
                 // written out again.
                 File.Delete(_properties.PathToTrack + ActualPassTrack.Name + ".TE");
-                foreach (var trackPoint in ActualPassTrack.HandledPoints.Where(p => p.PointType == PassTrackModel.PointType.EntryPoint))
+                foreach (var entryPoint in ActualPassTrack.HandledPoints.Where(p => p.PointType == PassTrackModel.PointType.EntryPoint))
                 {
-                    var src = trackPoint;
-                    JsonSerializeObject(src, _properties.PathToTrack + ActualPassTrack.Name + ".TE");
+                    JsonSerializeObject(entryPoint, _properties.PathToTrack + ActualPassTrack.Name + ".TE");
                 }
             }
             else
@@ -477,10 +474,9 @@ namespace PassTrackPlugin
 
                 // This is the same rewrite as above, but for the track loaded from file.
                 File.Delete(_properties.PathToTrack + ActualPassTrackFromFile.Name + ".TE");
-                foreach (var trackPoint in ActualPassTrackFromFile.HandledPoints.Where(p => p.PointType == PassTrackModel.PointType.EntryPoint))
+                foreach (var entryPoint in ActualPassTrackFromFile.HandledPoints.Where(p => p.PointType == PassTrackModel.PointType.EntryPoint))
                 {
-                    var src = trackPoint;
-                    JsonSerializeObject(src, _properties.PathToTrack + ActualPassTrackFromFile.Name + ".TE");
+                    JsonSerializeObject(entryPoint, _properties.PathToTrack + ActualPassTrackFromFile.Name + ".TE");
                 }
             }
 
@@ -812,8 +808,7 @@ namespace PassTrackPlugin
                 File.Delete(_properties.PathToTrack + ActualPassTrack.Name + ".TE");
                 foreach (var entryPoint in ActualPassTrack.HandledPoints.Where(p => p.PointType == PassTrackModel.PointType.EntryPoint))
                 {
-                    var src = entryPoint;
-                    JsonSerializeObject(src, _properties.PathToTrack + ActualPassTrack.Name + ".TE");
+                    JsonSerializeObject(entryPoint, _properties.PathToTrack + ActualPassTrack.Name + ".TE");
                 }
             }
             else
@@ -825,8 +820,7 @@ namespace PassTrackPlugin
                 File.Delete(_properties.PathToTrack + ActualPassTrackFromFile.Name + ".TE");
                 foreach (var entryPoint in ActualPassTrackFromFile.HandledPoints.Where(p => p.PointType == PassTrackModel.PointType.EntryPoint))
                 {
-                    var src = entryPoint;
-                    JsonSerializeObject(src, _properties.PathToTrack + ActualPassTrackFromFile.Name + ".TE");
+                    JsonSerializeObject(entryPoint, _properties.PathToTrack + ActualPassTrackFromFile.Name + ".TE");
                 }
             }
             Logger.Debug("Ended");
@@ -846,24 +840,24 @@ namespace PassTrackPlugin
             _infoMapWindow.IsOpen = false;
 
             Dictionary = new Dictionary<string, string>();
-            var address = e.Graphic.Attributes["DataContext"] as TrackPoint;
-            if (address == null) return;
+            var trackPoint = e.Graphic.Attributes["DataContext"] as TrackPoint;
+            if (trackPoint == null) return;
 
-            Dictionary.Add("Datum: ", address.PosDate.ToString());
-            Dictionary.Add("Longitude: ", LongitudeConverter.ConvertToString(address.PositionX));
-            Dictionary.Add("Latitude: ", LatitudeConverter.ConvertToString(address.PositionY));
-            if (address.PointType == PassTrackModel.PointType.TrackPoint)
+            Dictionary.Add("Datum: ", trackPoint.PosDate.ToString());
+            Dictionary.Add("Longitude: ", LongitudeConverter.ConvertToString(trackPoint.PositionX));
+            Dictionary.Add("Latitude: ", LatitudeConverter.ConvertToString(trackPoint.PositionY));
+            if (trackPoint.PointType == PassTrackModel.PointType.TrackPoint)
             {
                 // Sog is stored in knots and shown in km/h.
-                Dictionary.Add("Rychlost: ", string.Format("{0:F1} {1}", SpeedConverter.KnotsToKmh((double)address.Sog.Value), "km/h"));
-                Dictionary.Add("Kurz: ", CourseConverter.ConvertToString((double)address.Cog.Value));
+                Dictionary.Add("Rychlost: ", string.Format("{0:F1} {1}", SpeedConverter.KnotsToKmh(trackPoint.Sog.Value), "km/h"));
+                Dictionary.Add("Kurz: ", CourseConverter.ConvertToString(trackPoint.Cog.Value));
             }
-            if (address.PointType == PassTrackModel.PointType.EntryPoint)
+            if (trackPoint.PointType == PassTrackModel.PointType.EntryPoint)
             {
-                Dictionary.Add("Poznámka", address.Description);
+                Dictionary.Add("Poznámka", trackPoint.Description);
             }
 
-            _infoMapWindow.Anchor = new MapPoint(address.PositionX, address.PositionY);
+            _infoMapWindow.Anchor = new MapPoint(trackPoint.PositionX, trackPoint.PositionY);
             _infoMapWindow.IsOpen = true;
             e.Handled = true;
             Logger.Debug("Ended");
@@ -874,8 +868,7 @@ namespace PassTrackPlugin
             Logger.Debug("Started");
             //creating data template
             var resourceDictionarySource = new ResourceDictionary();
-            Uri r = new Uri(@"/PassTrackPlugin;component/Graphics/PassTrackControl.xaml", UriKind.Relative);
-            resourceDictionarySource.Source = r;
+            resourceDictionarySource.Source = new Uri(@"/PassTrackPlugin;component/Graphics/PassTrackControl.xaml", UriKind.Relative);
 
             _visualizerResourceDictionary = new ResourceDictionary();
             _visualizerResourceDictionary.MergedDictionaries.Add(resourceDictionarySource);
