@@ -257,17 +257,15 @@ namespace PassTrackPlugin
         /// <returns>The signed cross track distance in meters.</returns>
         public double CrossTrackDistance(Coordinate p1, Coordinate p2)
         {
-            // Despite its name, brng13 is the distance from p1 to this point in kilometres, so
-            // brng13 / R is the angular distance.
-            double brng13 = p1.DistanceHaversine(this);
-            double brng12 = p1.BearingInRad(this);
-            double brng23 = p1.BearingInRad(p2);
+            // dist13 is the distance from p1 to this point in kilometres, so dist13 / R is the
+            // angular distance.
+            double dist13 = p1.DistanceHaversine(this);
+            double brng13 = p1.BearingInRad(this);
+            double brng12 = p1.BearingInRad(p2);
 
             // Positive when this point lies right of the p1 to p2 track; scaled by R * 1000 into
             // meters.
-            double cross = Math.Asin(Math.Sin(brng13 / R) * Math.Sin(brng12 - brng23)) * R * 1000.0;
-
-            return cross;
+            return Math.Asin(Math.Sin(dist13 / R) * Math.Sin(brng13 - brng12)) * R * 1000.0;
         }
 
         /// <summary>
