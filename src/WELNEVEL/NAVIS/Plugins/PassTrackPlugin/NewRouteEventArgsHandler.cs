@@ -1,5 +1,3 @@
-using NLog;
-
 namespace WELNEVEL.NAVIS.Plugins.PassTrackPlugin
 {
     /// <summary>
